@@ -46,7 +46,7 @@ namespace Jalvivex.AgeInstaller.Helpers
         }
 
         /// <summary>
-        /// 檢查安裝程式是否有新版本。會跳出更新並回傳是否有更新。
+        /// 檢查安裝程式是否有新版本並回傳是否有更新；由呼叫端通知使用者。
         /// </summary>
         /// <returns>是否有新版本。</returns>
         public static async Task<bool> CheckUpdate()

@@ -1,3 +1,6 @@
+using Jalvivex.AgeInstaller.Helpers;
+using System;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -16,7 +19,25 @@ public partial class V_Splash : UserControl {
         set => SetValue(HostProperty, value);
     }
 
-    private void v_Splash_Loaded(object sender, RoutedEventArgs e) {
+    /// <summary>
+    /// Starts fetching the AGE versions and, when allowed, the installer's update check, then
+    /// shows s_Welcome after SPLASH_SCREEN_INTERVAL seconds.
+    /// </summary>
+    private async void v_Splash_Loaded(object sender, RoutedEventArgs e) {
+        W_Shell shell = Host as W_Shell;
+        if (shell == null) {
+            return;
+        }
+
+        Task splashDelay = Task.Delay(TimeSpan.FromSeconds(AgeInstallerSettingsHelper.SPLASH_SCREEN_INTERVAL));
+        VersionChecker.CheckAgeLatestVersion();
+        if (shell.IsAutoUpdateCheckingEnabled && !AgeInstallerSettingsHelper.FORCE_DISABLE_AUTO_UPDATE_CHECKING) {
+            if (await VersionChecker.CheckUpdate()) {
+                shell.NotifyNewVersion();
+            }
+        }
+        await splashDelay;
+        shell.ShowSlide(shell.s_Welcome);
     }
 
     public static readonly DependencyProperty HostProperty =

@@ -135,9 +135,10 @@ public partial class W_Shell : Window {
     private async void buttonCheckUpdate_Click(object sender, RoutedEventArgs e) {
         popupMenu.IsPopupOpen = false;
 
-        // Only the "already up to date" outcome is reported here; a false result means no newer
-        // version was found.
-        if (await VersionChecker.CheckUpdate() == false) {
+        // A false result means no newer version was found, or the check failed.
+        if (await VersionChecker.CheckUpdate()) {
+            NotifyNewVersion();
+        } else {
             Notify(SettingsHelper.AppDisplayName + "目前是最新版本。");
         }
     }
