@@ -20,8 +20,8 @@ public partial class V_Splash : UserControl {
     }
 
     /// <summary>
-    /// Starts fetching the AGE versions and, when allowed, the installer's update check, then
-    /// shows s_Welcome after SPLASH_SCREEN_INTERVAL seconds.
+    /// Starts fetching the AGE versions and, when allowed, the installer's update check, and shows
+    /// s_Welcome after SPLASH_SCREEN_INTERVAL seconds.
     /// </summary>
     private async void v_Splash_Loaded(object sender, RoutedEventArgs e) {
         W_Shell shell = Host as W_Shell;
@@ -29,15 +29,18 @@ public partial class V_Splash : UserControl {
             return;
         }
 
-        Task splashDelay = Task.Delay(TimeSpan.FromSeconds(AgeInstallerSettingsHelper.SPLASH_SCREEN_INTERVAL));
         VersionChecker.CheckAgeLatestVersion();
-        if (shell.IsAutoUpdateCheckingEnabled && !AgeInstallerSettingsHelper.FORCE_DISABLE_AUTO_UPDATE_CHECKING) {
-            if (await VersionChecker.CheckUpdate()) {
-                shell.NotifyNewVersion();
-            }
-        }
-        await splashDelay;
+        Task<bool> updateCheck = shell.IsAutoUpdateCheckingEnabled && !AgeInstallerSettingsHelper.FORCE_DISABLE_AUTO_UPDATE_CHECKING ?
+            VersionChecker.CheckUpdate() :
+            Task.FromResult(false);
+
+        await Task.Delay(TimeSpan.FromSeconds(AgeInstallerSettingsHelper.SPLASH_SCREEN_INTERVAL));
         shell.ShowSlide(shell.s_Welcome);
+
+        // A slow update check does not hold the splash; the notice comes when it returns.
+        if (await updateCheck) {
+            shell.NotifyNewVersion();
+        }
     }
 
     public static readonly DependencyProperty HostProperty =
