@@ -15,6 +15,7 @@ namespace Jalvivex.GenericLibrary
     {
         public static string AppDisplayName { get; set; }
         public static string AppEntityID { get; set; }
+        public static bool IsAutoUpdateCheckingEnabled { get; set; }
         /// <summary>
         /// The running program's assembly version.
         /// </summary>

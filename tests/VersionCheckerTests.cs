@@ -112,6 +112,17 @@ namespace Jalvivex.AgeInstaller.Tests
         }
 
         [Fact]
+        public void Start_KeepsStoredAutoUpdateCheckingChoice()
+        {
+            AgeInstallerSettingsHelper.IsAutoUpdateCheckingEnabled = false;
+
+            new AgeInstallerSettingsHelper();
+
+            Assert.False(AgeInstallerSettingsHelper.IsAutoUpdateCheckingEnabled);
+            AgeInstallerSettingsHelper.IsAutoUpdateCheckingEnabled = true;
+        }
+
+        [Fact]
         public async Task CheckAgeLatestVersion_TakesNewestByPublishDateInEachChannel()
         {
             writeFeed("age",

@@ -23,7 +23,8 @@ public class AgeInstallerSettingsHelper : SettingsHelper {
     public AgeInstallerSettingsHelper() {
         AppDisplayName = "Jalvivex Age 安裝小幫手";
         AppEntityID = "age-installer";
-        IsAutoUpdateCheckingEnabled = true;
+        // The inherited value, not the static one below, so the user's stored choice is kept.
+        SettingsHelper.IsAutoUpdateCheckingEnabled = true;
     }
     /// <summary>
     /// 遊戲下載下來後的情報檔案檔案路徑 (位於安裝資料夾)
@@ -98,7 +99,7 @@ public class AgeInstallerSettingsHelper : SettingsHelper {
     /// setting overrides it when loaded.
     /// </summary>
     public static readonly bool IS_PRERELEASE_INCLUDED = false;
-    public static bool IsAutoUpdateCheckingEnabled {
+    public static new bool IsAutoUpdateCheckingEnabled {
         get {
             return Settings.Default.IsAutoUpdateCheckingEnabled;
         }

@@ -48,8 +48,7 @@ namespace Jalvivex.AgeInstaller.Views
         }
 
         /// <summary>
-        /// This only ever collapses Cancel. Switching back from OK to YesNo leaves Cancel hidden,
-        /// and any value other than OK shows both buttons.
+        /// OK collapses Cancel, and any other value shows both buttons again.
         /// </summary>
         private static void AvailableButtonsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -61,6 +60,10 @@ namespace Jalvivex.AgeInstaller.Views
             if (availableButtons == MessageBoxButton.OK)
             {
                 control.buttonCancel.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                control.buttonCancel.Visibility = Visibility.Visible;
             }
         }
 

@@ -186,10 +186,10 @@ namespace Jalvivex.AgeInstaller.Views
                     Status = "下載完成。";
                     ZipFilePath = Path.Combine(AgeInstallerSettingsHelper.InstallFolderPath, LatestVersionInfo.FileName);
 
-                    // The extension check is case-sensitive, so ".ZIP" fails it. A non-zip file
-                    // still closes the dialog with true, which the caller treats as success. The
-                    // downloaded file is then left in place and nothing is installed.
-                    if (Path.GetExtension(ZipFilePath) != ".zip")
+                    // The extension check ignores case, so ".ZIP" is extracted too. Any other file
+                    // stays in the install folder as downloaded, and the dialog closes with true,
+                    // which the caller treats as success.
+                    if (!string.Equals(Path.GetExtension(ZipFilePath), ".zip", StringComparison.OrdinalIgnoreCase))
                     {
                         IsBusy = false;
                         Console.WriteLine("下載檔案類型非壓縮檔。");
@@ -234,10 +234,18 @@ namespace Jalvivex.AgeInstaller.Views
 
                 await Task.Run(() =>
                 {
+                    string installFullPath = Path.GetFullPath(AgeInstallerSettingsHelper.InstallFolderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                     using (ZipArchive archive = ZipFile.OpenRead(ZipFilePath))
                     {
                         foreach (ZipArchiveEntry entry in archive.Entries)
                         {
+                            // An entry that resolves outside the install folder stops the install
+                            // before it is listed, so a later removal stays inside the folder.
+                            if (!Path.GetFullPath(Path.Combine(installFullPath, entry.FullName)).StartsWith(installFullPath, StringComparison.OrdinalIgnoreCase))
+                            {
+                                throw new IOException($"壓縮檔項目 \"{entry.FullName}\" 的路徑超出安裝資料夾。");
+                            }
+
                             // Entries under a folder ending in "Skin/" are left out of the list,
                             // so removal never touches that folder itself. Files inside it are
                             // still listed.
@@ -477,6 +485,9 @@ namespace Jalvivex.AgeInstaller.Views
                     continue;
                 }
 
+                // An archive need not hold an entry for each folder, so the file's folder is made
+                // first.
+                Directory.CreateDirectory(Path.GetDirectoryName(completeFileName));
                 file.ExtractToFile(completeFileName, true);
             }
         }

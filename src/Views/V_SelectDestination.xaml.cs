@@ -216,6 +216,8 @@ namespace Jalvivex.AgeInstaller.Views
                 }
                 catch (Exception ex)
                 {
+                    // No version text from a folder chosen before stays on show.
+                    textCurrentVersion.Text = string.Empty;
                     Console.WriteLine($"讀取 {AgeInstallerSettingsHelper.FileListJsonFilePath} 時發生問題: {ex}");
                 }
             }
