@@ -40,7 +40,7 @@ public partial class W_Shell : Window {
             "IsPrereleaseIncluded",
             typeof(bool),
             typeof(W_Shell),
-            new PropertyMetadata(AgeInstallerSettingsHelper.IS_PRERELEASE_INCLUDED, isPreleaseIncludedChanged)
+            new PropertyMetadata(AgeInstallerSettingsHelper.IS_PRERELEASE_INCLUDED, isPrereleaseIncludedChanged)
         );
 
     public bool IsPrereleaseIncluded {
@@ -51,7 +51,7 @@ public partial class W_Shell : Window {
     /// Runs on every change of IsPrereleaseIncluded, including the first assignment in
     /// loadSettings, so the stored setting and the destination view stay in step.
     /// </summary>
-    private static void isPreleaseIncludedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+    private static void isPrereleaseIncludedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
         var newValue = (bool)e.NewValue;
         // Writes the setting through to user settings; it is persisted only when SaveSettings
         // runs.
