@@ -11,7 +11,7 @@ public class AgeInstallerSettingsHelper : SettingsHelper {
     /// Milliseconds; read once when the shell window is created, so later changes do not affect its
     /// message queue.
     /// </summary>
-    public static float MessageInterval = 5000F;
+    public static float MessageInterval = DEFAULT_MESSAGE_INTERVAL;
     private const float DEFAULT_MESSAGE_INTERVAL = 5000F;
 
     public static readonly string FILE_LIST_FILE_NAME = "age_files.dat";
