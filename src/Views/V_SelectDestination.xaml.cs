@@ -239,14 +239,14 @@ namespace Jalvivex.AgeInstaller.Views
 
         private async void buttonInstall_Click(object sender, RoutedEventArgs e)
         {
-            // shell is null whenever Host is not a W_Shell. Every use below repeats that check.
-            var shell = Host != null && Host is W_Shell ? Host as W_Shell : null;
+            // shell is null whenever Host is not a W_Shell.
+            var shell = Host as W_Shell;
 
             if (Directory.Exists(InstallFolderPath))
             {
                 bool succeeded = false;
 
-                if (Host != null && Host is W_Shell)
+                if (shell != null)
                 {
                     // The dialog result is true only when V_Install closed itself after
                     // extraction, or after the non-zip download case. The Close button and
@@ -256,14 +256,14 @@ namespace Jalvivex.AgeInstaller.Views
                         new V_Install()));
                 }
 
-                if (succeeded && Host != null && Host is W_Shell)
+                if (succeeded && shell != null)
                 {
                     shell.ShowSlide(shell.s_Complete);
                 }
             }
             else
             {
-                if (Host != null && Host is W_Shell)
+                if (shell != null)
                 {
                     shell.Notify("安裝資料夾不存在，請檢查資料夾路徑是否正確。");
                 }
