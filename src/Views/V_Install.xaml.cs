@@ -300,8 +300,7 @@ namespace Jalvivex.AgeInstaller.Views
                 {
                     try
                     {
-                        string[] allLines = File.ReadAllLines(AgeInstallerSettingsHelper.FileListFilePath);
-                        List<string> fileList = new List<string>(allLines);
+                        string[] fileList = File.ReadAllLines(AgeInstallerSettingsHelper.FileListFilePath);
 
                         await Task.Run(() =>
                         {
@@ -480,7 +479,7 @@ namespace Jalvivex.AgeInstaller.Views
                 // Entries with an empty Name are directory entries such as "Data/".
                 // GetDirectoryName of "…\Data\" gives "…\Data".
                 if (file.Name == "")
-                {// Assuming Empty for Directory
+                {
                     Directory.CreateDirectory(Path.GetDirectoryName(completeFileName));
                     continue;
                 }
