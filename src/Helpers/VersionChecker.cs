@@ -135,7 +135,7 @@ namespace Jalvivex.AgeInstaller.Helpers
         /// <returns>搜尋到的最新版本。</returns>
         private static VersionInfo FindLatestVersion(List<VersionInfo> versionList, string channel)
         {
-            var channelFilteredList = versionList.Where(delegate(VersionInfo i)
+            var channelFilteredList = versionList.Where(i =>
             {
                 // Only the item's channel is trimmed, and the comparison ignores case; " Beta "
                 // matches "beta", but a channel argument with spaces never matches.
@@ -149,7 +149,7 @@ namespace Jalvivex.AgeInstaller.Helpers
                 return null;
             }
             // Newest by publish date, not version number; .Value throws on an item without a date.
-            return channelFilteredList.OrderByDescending((VersionInfo i) => i.PublishDate.Value).FirstOrDefault();
+            return channelFilteredList.OrderByDescending(i => i.PublishDate.Value).FirstOrDefault();
         }
     }
 }
