@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Threading;
 using Jalvivex.ContentDelivery;
 using Jalvivex.GenericLibrary;
 
